@@ -16,22 +16,25 @@ namespace SdfReader
         }
 
         /// <summary>
-        /// Makes a new file from the sample script, then runs extraSql on it.
+        /// Makes a new file in the test folder by running script on it.
         /// </summary>
-        private String makeFile(String script, String extraSql = "")
+        private String makeFile(String script)
         {
             String path = Path.Combine(Folder, Guid.NewGuid() + ".sdf");
             using (SqliteConnection connection = new SqliteConnection("Data Source=" + path + ";Pooling=False"))
             {
                 connection.Open();
-                new SqliteCommand(script + extraSql, connection).ExecuteNonQuery();
+                new SqliteCommand(script, connection).ExecuteNonQuery();
             }
             return path;
         }
 
+        /// <summary>
+        /// Makes a file from stubs/RacWmiDatabase.sql, then runs extraSql on it.
+        /// </summary>
         private String makeSample(String extraSql = "")
         {
-            return makeFile(File.ReadAllText("RacWmiDatabase.sql"), extraSql);
+            return makeFile(File.ReadAllText("RacWmiDatabase.sql") + extraSql);
         }
 
         private static long userVersion(String path)
