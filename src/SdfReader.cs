@@ -41,9 +41,7 @@ namespace SdfReader
         /// </summary>
         public int getIndexes(List<WmiIndex> list)
         {
-            bool success = tryConnect();
-
-            if (!success)
+            if (!tryConnect())
                 return ERR_CONN;
 
             SqlCeDataReader reader = null;
@@ -91,9 +89,7 @@ namespace SdfReader
         /// </summary>
         public int getRecords(List<WmiRecords> list)
         {
-            bool success = tryConnect();
-
-            if (!success)
+            if (!tryConnect())
                 return ERR_CONN;
 
             SqlCeDataReader reader = null;
