@@ -227,7 +227,7 @@ namespace SdfReader
                 // 64 bit date, get milliseconds
                 value = reader.GetInt64(idx);
                 printDebug("Value 64: " + value);
-                value = ((value / 10000)) - 11644473600000;
+                value = value / 10000 - 11644473600000;
             }
             printDebug("Value: " + value);
             return value;
